@@ -27,7 +27,7 @@ namespace ZwXML
       public static readonly string s_strPathSpliter = "\\";
       public static readonly string s_strXMLHMark = s_strLt + s_strQuestion + s_strXML + s_strSpace + s_strVersion;
       public static readonly string s_strXMLTMark = s_strSpace + s_strQuestion + s_strGt;
-      public static readonly string s_strTab = " ";
+      public static readonly string s_strTab = "\t";
 
       public static readonly string s_strDTab = s_strTab + s_strTab;
       public static readonly string s_strTTab = s_strTab + s_strTab + s_strTab;
