@@ -176,7 +176,7 @@ namespace ZwXML
          else
             id = DocV.VerifyId (id);
 
-         Element newElm = new Element (cls, this, parent, id, name, nssymble, ns, atts, value);
+         Element newElm = new Element (cls, this, parent ?? Root, id, name, nssymble, ns, atts, value);
 
          if (parent != null)
             {
