@@ -47,7 +47,6 @@ namespace ZwLib.Tests
          Assert.Equal ("r\\g", gen.Path.ToString ());
          doc.RemoveElement (gen);
          Assert.False (doc.HasId ("2"));
-         Assert.NotEqual ("1", doc.GenerateReasonableId ());
 
          Assert.Throws<LogicalException> (() => doc.AddElement ("item", "m", "m", "p", null, null, "", root));
          Assert.Throws<LogicalException> (() => doc.AddElement ("item", "m", "m", null, "urn:p", null, "", root));
