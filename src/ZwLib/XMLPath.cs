@@ -61,7 +61,7 @@ namespace ZwXML
          }
 
 
-      public int Depth { get { return Path.Count; } }
+      public int Depth { get { return m_path == null ? 0 : m_path.Count; } }
 
 
       public void SetPath (string path)

@@ -24,6 +24,7 @@ namespace ZwLib.Tests
          Assert.Throws<InvalidArgException> (() => path.GetAt (3));
          Assert.Throws<InvalidArgException> (() => path.RemoveAt (-1));
          Assert.Throws<LogicalException> (() => new XMLPath ("").GetFirst ());
+         Assert.Throws<LogicalException> (() => new XMLPath ("").GetLast ());
          Assert.Throws<LogicalException> (() => new XMLPath ("").RemoveFirst ());
          }
 
