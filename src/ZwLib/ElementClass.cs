@@ -367,8 +367,17 @@ namespace ZwXML
                return false;
             }
          else
+            {
             if (m_elements.Count != other.m_elements.Count)
-            return false;
+               return false;
+            foreach (KeyValuePair<string, Element> subelm in m_elements)
+               {
+               if (!other.m_elements.ContainsKey (subelm.Key))
+                  return false;
+               if (!subelm.Value.EqualTo (other.m_elements[subelm.Key], bCaseSensitive))
+                  return false;
+               }
+            }
 
          char[] skipChars = new char[] { '\r', '\n', Constan.s_strSpace[0], Constan.s_strTab[0] };
          StringComparison strComparison = bCaseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
@@ -421,6 +430,8 @@ namespace ZwXML
             }
          else
             {
+            if (m_atts.Count != other.m_atts.Count)
+               return false;
             foreach(KeyValuePair<string, string> attr in Attributs)
                {
                if(!other.Attributs.ContainsKey(attr.Key))

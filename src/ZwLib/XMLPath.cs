@@ -197,6 +197,8 @@ namespace ZwXML
 
          if (path.m_path == null)
             return false;
+         if (m_path.Count != path.m_path.Count)
+            return false;
 
          for (int i = 0; i < m_path.Count; i++)
             {

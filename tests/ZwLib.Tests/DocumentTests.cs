@@ -179,6 +179,9 @@ namespace ZwLib.Tests
 
          other.GetElementById ("a").Value = "vb";
          Assert.False (doc.ContentEqualTo (other, false));
+         Assert.False (doc.Root.EqualTo (other.Root, false));
+         other.GetElementById ("c").AddAttribut ("k2", "v");
+         Assert.False (doc.GetElementById ("c").EqualTo (other.GetElementById ("c"), false));
 
          Assert.False (doc.Root.EqualTo (doc.GetElementById ("a"), false));
          doc.RemoveElement (doc.GetElementById ("c"));

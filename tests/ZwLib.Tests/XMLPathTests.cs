@@ -42,6 +42,7 @@ namespace ZwLib.Tests
          Assert.True (path.IsEqualTo (new XMLPath ("A/B")));
          Assert.False (path.IsEqualTo (new XMLPath ("a/c")));
          Assert.False (path.IsEqualTo (new XMLPath ("a")));
+         Assert.False (new XMLPath ("a").IsEqualTo (path));
 
          path.Path = new List<string> { "x", "y", "z" };
          Assert.Equal ("x\\y\\z", path.ToString ());
