@@ -197,8 +197,6 @@ namespace ZwXML
 
          if (path.m_path == null)
             return false;
-         if (m_path.Count != path.m_path.Count)
-            return false;
 
          for (int i = 0; i < m_path.Count; i++)
             {
@@ -208,7 +206,7 @@ namespace ZwXML
                return false;
             }
 
-         return true;
+         return m_path.Count == path.m_path.Count;
          }
 
 
